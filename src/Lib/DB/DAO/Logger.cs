@@ -4,6 +4,8 @@ using log4net;
 using log4net.Config;
 using System.Data;
 
+[assembly: XmlConfigurator(Watch = true)]
+
 namespace GARVEDOR.Frame
 {
     public class Logger
