@@ -2,7 +2,6 @@
 // a statement's SQL, in which #name# is bound as a parameter and $name$ is written in as text.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Text.RegularExpressions;
 using IBatisNet.DataMapper.Scope;

@@ -179,9 +179,13 @@ namespace IBatisNet.DataMapper
             object result = Activator.CreateInstance(resultClass);
             for (int i = 0; i < record.FieldCount; i++)
             {
+                if (result is Hashtable)
+                {
+                    ((Hashtable)result)[record.GetName(i)] = ToType(record.GetValue(i), null);
+                    continue;
+                }
                 PropertyInfo property = resultClass.GetProperty(record.GetName(i), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                if (result is Hashtable) ((Hashtable)result)[record.GetName(i)] = ToType(record.GetValue(i), null);
-                else if (property != null) property.SetValue(result, ToType(record.GetValue(i), property.PropertyType));
+                if (property != null) property.SetValue(result, ToType(record.GetValue(i), property.PropertyType));
             }
             return result;
         }
