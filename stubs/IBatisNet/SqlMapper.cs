@@ -22,6 +22,7 @@ namespace IBatisNet.DataMapper
         bool IsSessionStarted { get; }
         ISqlMapSession LocalSession { get; }
         void OpenConnection();
+        void CloseConnection();
         void BeginTransaction();
         void CommitTransaction();
         void RollBackTransaction();
@@ -92,7 +93,10 @@ namespace IBatisNet.DataMapper
             CloseConnection();
         }
 
-        private void CloseConnection()
+        /// <summary>
+        /// 현재 스레드의 세션 종료(연결 닫기)
+        /// </summary>
+        public void CloseConnection()
         {
             session.Value.Connection.Dispose();
             session.Value = null;

@@ -63,25 +63,33 @@ namespace GARVEDOR.Frame
             {
 
                 ISqlMapper mapper = DaoFactory.Instance;
-                if (!mapper.IsSessionStarted) mapper.OpenConnection();
-
-                DataTable dataTable = new DataTable(statementName);
-                ISqlMapSession session = mapper.LocalSession;
-
-                IMappedStatement statement = mapper.GetMappedStatement(statementName);
-
-                RequestScope scope = statement.Statement.Sql.GetRequestScope(statement, param, session);
-
-                // Prepare B the built-in statement object an IDbCommand.
-                statement.PreparedCommand.Create(scope, session, statement.Statement, param);
-
-                using (scope.IDbCommand)
+                bool isSessionLocal = !mapper.IsSessionStarted;
+                if (isSessionLocal) mapper.OpenConnection();
+                try
                 {
-                    // Execute the query.
-                    dataTable.Load(scope.IDbCommand.ExecuteReader());
-                }
+                    DataTable dataTable = new DataTable(statementName);
+                    ISqlMapSession session = mapper.LocalSession;
 
-                return dataTable;
+                    IMappedStatement statement = mapper.GetMappedStatement(statementName);
+
+                    RequestScope scope = statement.Statement.Sql.GetRequestScope(statement, param, session);
+
+                    // Prepare B the built-in statement object an IDbCommand.
+                    statement.PreparedCommand.Create(scope, session, statement.Statement, param);
+
+                    using (scope.IDbCommand)
+                    {
+                        // Execute the query.
+                        dataTable.Load(scope.IDbCommand.ExecuteReader());
+                    }
+
+                    return dataTable;
+                }
+                finally
+                {
+                    // 여기서 연 연결만 닫음 (트랜잭션 중인 세션은 유지)
+                    if (isSessionLocal) mapper.CloseConnection();
+                }
             }
             else
                 return null;
