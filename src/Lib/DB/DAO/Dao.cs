@@ -74,7 +74,7 @@ namespace GARVEDOR.Frame
 
                     RequestScope scope = statement.Statement.Sql.GetRequestScope(statement, param, session);
 
-                    // Prepare B the built-in statement object an IDbCommand.
+                    // Prepare an IDbCommand through the built-in statement object.
                     statement.PreparedCommand.Create(scope, session, statement.Statement, param);
 
                     using (scope.IDbCommand)
@@ -159,7 +159,7 @@ namespace GARVEDOR.Frame
         /// </summary>
         /// <param name="qid">qID</param>
         /// <returns>리턴값</returns>
-        /// <remarks>paging추가 상태유지가 필요치 않을 경우 함수호출 안하고 해당 DAO에서 mytatis접근하면 됨 (-1:하위 객체 존재여부, >= 0 : 하위객체수)</remarks>
+        /// <remarks>paging추가 상태유지가 필요치 않을 경우 함수호출 안하고 해당 DAO에서 mybatis접근하면 됨 (-1:하위 객체 존재여부, >= 0 : 하위객체수)</remarks>
         public IList<T> Get<T>(string qid, Hashtable qpr)
         {
             if (islicensed)
