@@ -20,7 +20,7 @@ namespace GARVEDOR.Frame
         {
             string title = "데이타 테이블 디버깅";
             int rowCnt = 0;
-            string colStr = ""; ;
+            string colStr = "";
 
             rowCnt = dt.Rows.Count;
             foreach (DataColumn dc in dt.Columns)
